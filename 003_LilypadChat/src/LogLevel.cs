@@ -1,0 +1,11 @@
+namespace LilypadChat
+{
+    /// <summary>
+    /// A severity level that is separate from LogManager.AlertLevel.
+    /// </summary>
+    enum LogLevel
+    {
+        Info,
+        SystemFault,
+    }
+}
