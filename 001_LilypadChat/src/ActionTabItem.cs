@@ -20,6 +20,11 @@ namespace LilypadChat
 		}
 	}
 
+	public static class ActionType
+	{
+		public const int INST_START_STOP_CONNECTION = 0;
+	}
+
 	public class ActionTabViewModel
 	{
 		public ObservableCollection<ActionTabItem> _Tabs;

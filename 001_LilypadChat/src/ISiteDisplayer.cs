@@ -16,4 +16,7 @@ namespace LilypadChat
         void addUser(string nickname, string credname, string displayChar, int order);
         void removeUser(string nickname);
     }
+    public interface IChatClient<T> : ITextDisplayable, IUserListable
+    {
+    }
 }

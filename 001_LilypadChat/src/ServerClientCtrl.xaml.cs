@@ -440,13 +440,13 @@ namespace LilypadChat
                 string msg = "";
                 switch (lr)
                 {
-                    case LoginResult.BANNED_IP: msg = "Your address has been banned."; break;
-                    case LoginResult.BANNED_NICKNAME: msg = string.Format("The nickname {0}, is in use. Please change the nickname and try again.", clientInfo.nickname); break;
-                    case LoginResult.BAD_CREDENTIAL: msg = "Access not granted. Please change the credentials and try again."; break;
+                    case LoginResult.Banned: msg = "Your address has been banned."; break;
+                    case LoginResult.BadNick: msg = string.Format("The nickname {0}, is in use. Please change the nickname and try again.", clientInfo.nickname); break;
+                    case LoginResult.InValid: msg = "Access not granted. Please change the credentials and try again."; break;
                     default: msg = "Unknown login problem."; break;
                 }
 
-                if (lr != LoginResult.SUCCESS)
+                if (lr != LoginResult.Success)
                 {
                     popup = new PopupWindow(title,msg,false);
                     popup.Owner = mainWindow;

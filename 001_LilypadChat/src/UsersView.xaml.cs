@@ -65,7 +65,7 @@ namespace LilypadChat
             // is dropped and the local entry stays.
             try
             {
-                serviceCtrl.serviceClient.setManageRoomCred(UpdateOp.Add, service.rname, newCred);
+                serviceCtrl.serviceClient.setManageRoomCred(UpdateOp.Create, service.rname, newCred);
             }
             catch
             {

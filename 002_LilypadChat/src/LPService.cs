@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text.RegularExpressions;
-using NetCommunications;
 using System;
 
 namespace LilypadChat

@@ -1,12 +1,12 @@
 namespace LilypadChat
 {
     /// <summary>
-    /// The kinds of client window: main, room, and private chat.
+    /// The kinds of client window: server, room, and direct chat.
     /// </summary>
     public enum ClientType
     {
-        Main,
-        Room,
-        Private
+        SERVER,
+        ROOM,
+        DIRECT
     }
 }
