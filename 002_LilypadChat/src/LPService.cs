@@ -28,12 +28,14 @@ namespace LilypadChat
             OperationContext.Current.Channel.Faulted += new EventHandler(Channel_Faulted);
             OperationContext.Current.Channel.Closed += new EventHandler(Channel_Faulted);
             RemoteEndpointMessageProperty endpointProperty = OperationContext.Current.IncomingMessageProperties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
+            // Mono's net.tcp channel sets no endpoint property; its remote address holds the client's IP.
+            string address = endpointProperty != null ? endpointProperty.Address : OperationContext.Current.Channel.RemoteAddress.Uri.Host;
             IClient callback = OperationContext.Current.GetCallbackChannel<IClient>();
-            if (rm.userIsBanned(endpointProperty.Address))
+            if (rm.userIsBanned(address))
             {
                 return LoginResult.Banned;
             }
-            return rm.login(OperationContext.Current.SessionId, nickname, uname, RoomManager.HashText(passwd), endpointProperty.Address, callback, isAnon);
+            return rm.login(OperationContext.Current.SessionId, nickname, uname, RoomManager.HashText(passwd), address, callback, isAnon);
         }
 
         private void Channel_Faulted(object sender, EventArgs e)
