@@ -187,6 +187,34 @@ namespace LilypadChat.Tests
             bob.waitFor("setRoomCredOrder lobby owner=1,anonymous=0");
             Assert.Equal(1, room("lobby").findCredential("owner").order);
             Assert.Equal(0, room("lobby").findCredential("anonymous").order);
+            Assert.Equal(new[] { "owner=1", "anonymous=0" }, alice.proxy.getRoomOrder("lobby").order.Select(o => o.Key + "=" + o.Value));
+        }
+
+        private bool joinsAs(string nickname, string uname, string passwd)
+        {
+            ChatUser user = guest(nickname);
+            user.proxy.joinRoom(false, "lobby", uname, passwd, false);
+            user.proxy.searchRooms("", 0, 10, false);
+            return room("lobby").getUser(nickname) != null;
+        }
+
+        [Fact]
+        public void CredentialsSetFromTheAdminViewLetTheirUsersJoin()
+        {
+            ChatUser alice = createRoom("lobby");
+            alice.proxy.setManageRoomCred(UpdateOp.Create, "lobby", new Credential("friend", "pw", false, LPService.rm.defaultGuestRights.ToList(), "+", 2));
+            Assert.True(joinsAs("dave", "friend", "pw"));
+
+            Credential kept = alice.proxy.getManageRoom("lobby").credentials.Single(c => c.username == "friend");
+            kept.prevName = kept.username;
+            kept.displayChar = "%";
+            alice.proxy.setManageRoomCred(UpdateOp.Update, "lobby", kept);
+            Assert.True(joinsAs("erin", "friend", "pw"));
+
+            kept.password = "new";
+            alice.proxy.setManageRoomCred(UpdateOp.Update, "lobby", kept);
+            Assert.True(joinsAs("frank", "friend", "new"));
+            Assert.False(joinsAs("gina", "friend", "pw"));
         }
 
         [Fact]
@@ -199,7 +227,6 @@ namespace LilypadChat.Tests
             Assert.Equal("127.0.0.1", alice.proxy.getManageRoom("lobby").bans.Single().address);
 
             bob.proxy.joinRoom(false, "lobby", "", "", true);
-            bob.proxy.noOp("");
             Assert.Empty(bob.proxy.searchRooms("lobby", 2, 10, false).rooms);
             Assert.False(bob.received("addRoomCtrl"));
         }

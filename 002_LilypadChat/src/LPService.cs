@@ -300,7 +300,7 @@ namespace LilypadChat
                 return retVal;
             }
             retVal.result = true;
-            retVal.order = r.roomOrder;
+            retVal.order = r.getOrder();
             return retVal;
         }
 

@@ -109,6 +109,7 @@ public class Room : Service
         switch(op)
         {
             case UpdateOp.Create:
+                msg.password = RoomManager.HashText(RoomManager.HashText(msg.password));
                 this.creds.Add(msg);
                 break;
             case UpdateOp.Update:
@@ -116,6 +117,9 @@ public class Room : Service
                 {
                     if (cred.username == msg.prevName)
                     {
+                        // Joins compare the doubly hashed password; the admin view sends the stored one back when it is unchanged.
+                        if (msg.password != cred.password)
+                            msg.password = RoomManager.HashText(RoomManager.HashText(msg.password));
                         cred.applyCred(msg);
                         break;
                     }
