@@ -227,7 +227,8 @@ namespace LilypadChat.Tests
             Assert.Equal("127.0.0.1", alice.proxy.getManageRoom("lobby").bans.Single().address);
 
             bob.proxy.joinRoom(false, "lobby", "", "", true);
-            Assert.Empty(bob.proxy.searchRooms("lobby", 2, 10, false).rooms);
+            bob.proxy.searchRooms("", 0, 10, false);
+            Assert.Null(room("lobby").getUser("bob"));
             Assert.False(bob.received("addRoomCtrl"));
         }
 
