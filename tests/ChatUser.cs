@@ -33,12 +33,9 @@ namespace LilypadChat.Tests
         {
             for (int i = 0; i < 100; i++)
             {
-                lock (calls)
-                {
-                    string found = calls.FirstOrDefault(c => c.StartsWith(call));
-                    if (found != null)
-                        return found;
-                }
+                string found = received(call);
+                if (found != null)
+                    return found;
                 Thread.Sleep(100);
             }
             lock (calls)
@@ -46,10 +43,13 @@ namespace LilypadChat.Tests
             return null;
         }
 
-        public bool received(string call)
+        /// <summary>
+        /// The first recorded callback that starts with call, or null.
+        /// </summary>
+        public string received(string call)
         {
             lock (calls)
-                return calls.Any(c => c.StartsWith(call));
+                return calls.FirstOrDefault(c => c.StartsWith(call));
         }
 
         private void record(string call)

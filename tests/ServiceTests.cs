@@ -229,7 +229,7 @@ namespace LilypadChat.Tests
             bob.proxy.joinRoom(false, "lobby", "", "", true);
             bob.proxy.searchRooms("", 0, 10, false);
             Assert.Null(room("lobby").getUser("bob"));
-            Assert.False(bob.received("addRoomCtrl"));
+            Assert.Null(bob.received("addRoomCtrl"));
         }
 
         [Fact]
