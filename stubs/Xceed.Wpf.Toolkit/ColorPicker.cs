@@ -1,6 +1,7 @@
 // Stand-in for the ColorPicker of Extended.Wpf.Toolkit (Xceed), which NuGet does not serve here:
 // a drop-down of the named colours with only the members LilypadChat's room tab uses.
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -18,9 +19,11 @@ namespace Xceed.Wpf.Toolkit
         public static readonly RoutedEvent SelectedColorChangedEvent = EventManager.RegisterRoutedEvent(
             "SelectedColorChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<Color?>), typeof(ColorPicker));
 
+        private static readonly PropertyInfo[] namedColors = typeof(Colors).GetProperties();
+
         public ColorPicker()
         {
-            ItemsSource = typeof(Colors).GetProperties().Select(p => p.Name).ToList();
+            ItemsSource = namedColors.Select(p => p.Name).ToList();
         }
 
         public event RoutedPropertyChangedEventHandler<Color?> SelectedColorChanged
@@ -53,7 +56,7 @@ namespace Xceed.Wpf.Toolkit
 
         private static string colorName(Color color)
         {
-            return typeof(Colors).GetProperties().Where(p => (Color)p.GetValue(null) == color).Select(p => p.Name).FirstOrDefault();
+            return namedColors.Where(p => (Color)p.GetValue(null) == color).Select(p => p.Name).FirstOrDefault();
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
