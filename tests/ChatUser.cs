@@ -17,11 +17,11 @@ namespace LilypadChat.Tests
         public LoginResult login;
         private readonly List<string> calls = new List<string>();
 
-        public ChatUser(string host, string nickname, string uname, string passwd, bool isAnon)
+        public ChatUser(string host, ushort port, string nickname, string uname, string passwd, bool isAnon)
         {
             NetTcpBinding binding = new NetTcpBinding();
             binding.Security.Mode = SecurityMode.None;
-            EndpointAddress address = new EndpointAddress(string.Format("net.tcp://{0}:{1}/LPService1/chat", host, ServiceHostFixture.port));
+            EndpointAddress address = new EndpointAddress(string.Format("net.tcp://{0}:{1}/LPService1/chat", host, port));
             proxy = new ServiceClient(new InstanceContext(this), binding, address);
             login = proxy.loginSrvr(nickname, uname, passwd, isAnon);
         }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.ServiceModel;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -8,30 +7,24 @@ using Xunit;
 namespace LilypadChat.Tests
 {
     /// <summary>
-    /// Hosts LPService as the server's start does, on a loopback port of the tests' own, with the
-    /// rooms saved to a temporary folder.
+    /// Saves the tests' rooms to a temporary folder.
     /// </summary>
-    public class ServiceHostFixture : IDisposable
+    public class RoomFolderFixture : IDisposable
     {
-        public const ushort port = 18000;
-        public ServiceHost host;
-
-        public ServiceHostFixture()
+        public RoomFolderFixture()
         {
             RoomManager.RoomFolder = Path.Combine(Path.GetTempPath(), "lilypad-tests-" + Guid.NewGuid()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(RoomManager.RoomFolder);
-            host = Program.openHost(port);
         }
 
         public void Dispose()
         {
-            host.Abort();
             Directory.Delete(RoomManager.RoomFolder, true);
         }
     }
 
     [CollectionDefinition("service")]
-    public class ServiceCollection : ICollectionFixture<ServiceHostFixture>
+    public class ServiceCollection : ICollectionFixture<RoomFolderFixture>
     {
     }
 }

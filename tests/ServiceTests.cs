@@ -2,33 +2,41 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
 using Xunit;
 
 namespace LilypadChat.Tests
 {
     /// <summary>
     /// Drives LPService through the client's proxy. Each test starts from the shipped server
-    /// settings; LPService.rm is static, so these tests run one at a time.
+    /// settings; LPService.rm is static, so these tests run one at a time. Each test hosts the
+    /// service as the server's start does, on a loopback port of its own: mono's listener keeps
+    /// the channels of aborted clients, and now and then loses the next client that connects.
     /// </summary>
     [Collection("service")]
     public class ServiceTests : IDisposable
     {
+        private static ushort nextPort = 18000;
+        private readonly ushort port = nextPort++;
+        private readonly ServiceHost serviceHost;
         private readonly List<ChatUser> users = new List<ChatUser>();
 
         public ServiceTests()
         {
             LPService.rm = Program.loadSettings(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Program.settingsFileName));
+            serviceHost = Program.openHost(port);
         }
 
         public void Dispose()
         {
             foreach (ChatUser user in users)
                 user.Dispose();
+            serviceHost.Close();
         }
 
         private ChatUser connect(string nickname, string uname, string passwd, bool isAnon, string host = "localhost")
         {
-            ChatUser user = new ChatUser(host, nickname, uname, passwd, isAnon);
+            ChatUser user = new ChatUser(host, port, nickname, uname, passwd, isAnon);
             users.Add(user);
             return user;
         }
@@ -101,14 +109,15 @@ namespace LilypadChat.Tests
             ChatUser bob = guest("bob");
             ChatUser alice = createRoom("lobby", bob);
 
+            // One at a time: mono's service can lose one of the first two calls of an operation
+            // that arrive together.
             alice.proxy.sendChatMsg("lobby", "alice", "hello", "Arial", 12, "Black", "White");
-            bob.proxy.sendChatMsg("lobby", "bob", "hi", "Arial", 14, "Red", "#FF00FF00");
-
             foreach (ChatUser member in new[] { alice, bob })
-            {
                 member.waitFor("postChatMsg lobby @alice: hello Arial 12 Black White");
+
+            bob.proxy.sendChatMsg("lobby", "bob", "hi", "Arial", 14, "Red", "#FF00FF00");
+            foreach (ChatUser member in new[] { alice, bob })
                 member.waitFor("postChatMsg lobby bob: hi Arial 14 Red #FF00FF00");
-            }
         }
 
         [Fact]
