@@ -8,7 +8,7 @@ namespace LilypadChat.Tests
     public class RoomFileTests
     {
         [Fact]
-        public void SavedRoomComesBackAndDeleteRoomRemovesItsFile()
+        public void SavedRoomComesBackPastAMalformedFileAndDeleteRoomRemovesItsFile()
         {
             RoomManager rm = new RoomManager("", "", false, true);
             Room archive = new Room("archive", "old talk", false, false) { type = 1 };
@@ -16,8 +16,11 @@ namespace LilypadChat.Tests
             archive.bans.Add(new Ban("127.0.0.2", "spam"));
             rm.serialize(archive);
 
+            string broken = Path.Combine(RoomManager.RoomFolder, "broken.rdata");
+            File.WriteAllText(broken, "not a room");
             RoomManager loaded = new RoomManager("", "", false, true);
             loaded.deserialize();
+            File.Delete(broken);
             Room back = loaded.getRoom("archive", 1);
             Assert.Equal("old talk", back.topic);
             Credential owner = back.findCredential("owner", "hash");

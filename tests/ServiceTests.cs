@@ -115,7 +115,8 @@ namespace LilypadChat.Tests
             foreach (ChatUser member in new[] { alice, bob })
                 member.waitFor("postChatMsg lobby @alice: hello Arial 12 Black White");
 
-            bob.proxy.sendChatMsg("lobby", "bob", "hi", "Arial", 14, "Red", "#FF00FF00");
+            // The message carries the sender's own nickname, not the one the call names.
+            bob.proxy.sendChatMsg("lobby", "alice", "hi", "Arial", 14, "Red", "#FF00FF00");
             foreach (ChatUser member in new[] { alice, bob })
                 member.waitFor("postChatMsg lobby bob: hi Arial 14 Red #FF00FF00");
         }
@@ -254,10 +255,11 @@ namespace LilypadChat.Tests
 
             alice.proxy.kickBanRoomUser("lobby", "carol", true);
             foreach (ChatUser member in new[] { alice, carol })
-                member.waitFor("kickUserNotify lobby carol");
+                member.waitFor("banUserNotify lobby carol");
 
             ManageRoomMessage msg = alice.proxy.getManageRoom("lobby");
             Assert.Equal("127.0.0.1", msg.bans.Single().address);
+            Assert.Contains("<address>127.0.0.1</address>", File.ReadAllText(Path.Combine(RoomManager.RoomFolder, "lobby.rdata")));
             Assert.Equal(new[] { "alice" }, room("lobby").users.Values.Select(u => u.nickname));
         }
 
@@ -287,6 +289,18 @@ namespace LilypadChat.Tests
             ChatUser alice = createRoom("lobby", bob);
 
             new DroppedConnection().drop(LPService.rm.getUser("bob").sessionId);
+            alice.waitFor("removeRoomUser lobby bob");
+            Assert.Null(LPService.rm.getUser("bob"));
+            Assert.Equal(new[] { "alice" }, room("lobby").users.Values.Select(u => u.nickname));
+        }
+
+        [Fact]
+        public void RemovingAUserTakesItOffTheServerAndItsRooms()
+        {
+            ChatUser bob = guest("bob");
+            ChatUser alice = createRoom("lobby", bob);
+
+            LPService.rm.removeUser(LPService.rm.getUser("bob"));
             alice.waitFor("removeRoomUser lobby bob");
             Assert.Null(LPService.rm.getUser("bob"));
             Assert.Equal(new[] { "alice" }, room("lobby").users.Values.Select(u => u.nickname));

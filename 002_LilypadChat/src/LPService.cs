@@ -88,7 +88,7 @@ namespace LilypadChat
             foreach (KeyValuePair<string, User> u in r.users)
             {
                 try
-                { u.Value.callback.postChatMsg(rname, t_nickname + nickname, text, fontFamily, fontSize, fontColorName, backgrndColorName);}
+                { u.Value.callback.postChatMsg(rname, t_nickname + rm.users[SessionId].nickname, text, fontFamily, fontSize, fontColorName, backgrndColorName);}
                 catch (Exception) { }
             }
         }
@@ -234,6 +234,7 @@ namespace LilypadChat
                     if (isBan)
                     {
                         r.bans.Add(new Ban(u.host, ""));
+                        rm.serialize(r);
                     }
                     if (u != null)
                     {
@@ -241,7 +242,10 @@ namespace LilypadChat
                         {
                             try
                             {
-                                user.callback.kickUserNotify(_rname, _uname);
+                                if (isBan)
+                                    user.callback.banUserNotify(_rname, _uname);
+                                else
+                                    user.callback.kickUserNotify(_rname, _uname);
                             }
                             catch (Exception) { }
                         }

@@ -169,7 +169,7 @@ public class Room : Service
     //It should be called from the complex removal functions
     public void removeUser(string _id)
     {
-        if (this.users.ContainsKey(_id) && this.users[_id].roomCreds.ContainsKey(this.rname))
+        if (this.users.ContainsKey(_id))
         {
             this.users[_id].roomCreds.Remove(this.rname);
             this.users.Remove(_id);
@@ -500,7 +500,7 @@ public class RoomManager : Room
     public void deleteRoom(string _rname)
     {
         Room roomObj = this.getRoom(_rname, 1);
-        if (this.rooms == null)
+        if (roomObj == null)
         {
             return;
         }
@@ -576,7 +576,7 @@ public class RoomManager : Room
                     }
                 }
             }
-            catch (FileNotFoundException e) //Hopefully this will never actually happen...
+            catch (Exception e) //A missing, unreadable or malformed file is skipped
             { continue; }
         }
     }
@@ -647,7 +647,7 @@ public class RoomManager : Room
 
     public List<KeyValuePair<string, int>> getOrder(Room room)
     {
-        return this.roomOrder;
+        return room.getOrder();
     }
 
     public List<String> searchRooms(String search)
@@ -664,7 +664,7 @@ public class RoomManager : Room
             Room roomObj = this.getRoom(roomAssoc, 1);
             if (roomObj != null)
             {
-                foreach(User ROuser in this.users.Values)
+                foreach(User ROuser in roomObj.users.Values)
                 {
                     try
                     {
