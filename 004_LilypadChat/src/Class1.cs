@@ -56,7 +56,8 @@ namespace LilypadChat
             return new ManageRoomMessage(rname, creds.ToList(), bans.ToList(), true);
         }
         public void setRoomManageMsg(ManageRoomMessage msg) {
-            
+            bans.Clear();
+            creds.Clear();
             foreach (var ban in msg.bans)
             {
                 bans.Add(ban);
@@ -114,6 +115,8 @@ namespace LilypadChat
         }
         public Boolean validUser(String id, User user, String username, String password)
         {
+            if (userIsBanned(user.host))
+                return false;
             Credential c = findCredential(username, password);
             if (c != null)
             {
@@ -138,7 +141,7 @@ namespace LilypadChat
             if (c == null) {
                 return false;
             }
-            if (!c.findRight(right).enabled)
+            if (c.findRight(right)?.enabled != true)
             {
                 return false;
             }
@@ -219,7 +222,7 @@ namespace LilypadChat
                 UserStatus tmp = new UserStatus();
                 tmp.nickname = u.nickname;
                 tmp.user = u;
-                if (tmp.nickname == u.nickname)
+                if (user.nickname == u.nickname)
                 {
                     tmp.isNew = true;
                 }

@@ -41,7 +41,9 @@ namespace LilypadChat
             string senderNickname = sender.nickname;
             foreach (var u in r.users)
             {
-                u.Value.callback.postChatMsg(rname, senderNickname, text, fontFamily, fontSize);
+                try
+                { u.Value.callback.postChatMsg(rname, senderNickname, text, fontFamily, fontSize); }
+                catch (Exception) { }
             }
         }
 
@@ -90,7 +92,9 @@ namespace LilypadChat
             User u = r.users[_id];
             foreach (var ru in r.users.Values)
             {
-                ru.callback.removeRoomUser(_rname, u.nickname);
+                try
+                { ru.callback.removeRoomUser(_rname, u.nickname); }
+                catch (Exception) { }
             }
             r.removeUser(_id);
         }
@@ -102,7 +106,9 @@ namespace LilypadChat
 
             if (Room.validOp(OperationContext.Current.SessionId, r, "Kick"))
             {
-                r.removeUser(_uname);
+                User u = r.getUser(_uname);
+                if (u != null)
+                    r.removeUser(u.sessionId);
             }
         }
         //Ban
@@ -112,7 +118,12 @@ namespace LilypadChat
 
             if (Room.validOp(OperationContext.Current.SessionId, r, "Ban"))
             {
-                r.removeUser(_uname);
+                User u = r.getUser(_uname);
+                if (u != null)
+                {
+                    r.bans.Add(new Ban { address = u.host, reason = "" });
+                    r.removeUser(u.sessionId);
+                }
             }
         }
 
@@ -138,8 +149,9 @@ namespace LilypadChat
                     {
                         if (us.user.nickname != u.nickname)
                         {
-                            
-                            us.user.callback.postChatUserMsg(rname, u.nickname, "", true);
+                            try
+                            { us.user.callback.postChatUserMsg(rname, u.nickname, "", true); }
+                            catch (Exception) { }
                         }
                         u.callback.postChatUserMsg(rname, us.user.nickname, "", false);
                     }
