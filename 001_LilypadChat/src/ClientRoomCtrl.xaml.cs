@@ -420,11 +420,11 @@ namespace LilypadChat
             var extent = textDisplayBox.ExtentHeight;
 
             // At the top of the document the offset is zero, so the view counts as at the bottom
-            // only when all content fits in the viewport. Exact equality means a fractional offset
-            // left by layout can mark the view as scrolled up.
+            // only when all content fits in the viewport. Less than a pixel short of the end counts
+            // as the bottom, since layout can leave a fractional offset.
             if (vertical != 0)
             {
-                if (vertical + viewport == extent)
+                if (extent - (vertical + viewport) < 1)
                 {
                     isBottom = true;
                 }

@@ -189,7 +189,10 @@ namespace LilypadChat
             {
                 serviceClient.Close();
             }
-            catch{}
+            catch
+            {
+                serviceClient?.Abort();
+            }
         }
 
         public void isAliveThread()
@@ -202,7 +205,8 @@ namespace LilypadChat
                 }
                 catch
                 {
-                    doDisconnect();
+                    // Disconnects on the UI thread, which may be joining this thread in stopAliveCheck.
+                    Application.Current.Dispatcher.InvokeAsync(doDisconnect);
                     break;
                 }
                 Thread.Sleep(2000);
@@ -451,6 +455,7 @@ namespace LilypadChat
                     popup = new PopupWindow(title,msg,false);
                     popup.Owner = mainWindow;
                     popup.ShowDialog();
+                    serviceClient.Close();
                     return;
                 }
                 isConnected = true;
@@ -476,6 +481,7 @@ namespace LilypadChat
             }
             catch (System.Exception)
             {
+                doDisconnect();
             }
         }
 

@@ -57,8 +57,8 @@ namespace LilypadChat
         private void AddButton_Click(object sender, RoutedEventArgs e)
         {
             // order = creds.Count places the new user last: with three users it gets 3. tempRights
-            // is set only after a user has been selected.
-            Credential newCred = new Credential(UsernameTxt.Text, PasswordTxt.Password, AnonousCbx.IsChecked.GetValueOrDefault(), tempRights.ToList<Right>(), displayCharTxt.Text, service.creds.Count);
+            // is set only after a user has been selected; before that the new user gets no rights.
+            Credential newCred = new Credential(UsernameTxt.Text, PasswordTxt.Password, AnonousCbx.IsChecked.GetValueOrDefault(), (tempRights ?? new ObservableCollection<Right>()).ToList<Right>(), displayCharTxt.Text, service.creds.Count);
             service.creds.Add(newCred);
             userList.SelectedIndex = service.creds.Count - 1;
             // The user is added locally before the server call; if the call throws, the connection
@@ -164,7 +164,14 @@ namespace LilypadChat
                 next.order = cur.order;
                 cur.order = temp;
 
-                serviceCtrl.serviceClient.setRoomOrder(service.rname, service.getOrder().ToArray());
+                try
+                {
+                    serviceCtrl.serviceClient.setRoomOrder(service.rname, service.getOrder().ToArray());
+                }
+                catch
+                {
+                    serviceCtrl.doDisconnect();
+                }
                 CollectionView myView = (CollectionView)CollectionViewSource.GetDefaultView(userList.ItemsSource);
                 myView.SortDescriptions.Add(new SortDescription("order", ListSortDirection.Ascending));
                 myView.SortDescriptions.Add(new SortDescription("nickname", ListSortDirection.Ascending));
@@ -183,7 +190,14 @@ namespace LilypadChat
                 next.order = cur.order;
                 cur.order = temp;
                 List<KeyValuePair<string, int>> order = service.getOrder();
-                serviceCtrl.serviceClient.setRoomOrder(service.rname, order.ToArray());
+                try
+                {
+                    serviceCtrl.serviceClient.setRoomOrder(service.rname, order.ToArray());
+                }
+                catch
+                {
+                    serviceCtrl.doDisconnect();
+                }
                 CollectionView myView = (CollectionView)CollectionViewSource.GetDefaultView(userList.ItemsSource);
                 myView.SortDescriptions.Add(new SortDescription("order", ListSortDirection.Ascending));
                 myView.SortDescriptions.Add(new SortDescription("nickname", ListSortDirection.Ascending));

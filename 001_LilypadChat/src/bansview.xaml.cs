@@ -32,6 +32,7 @@ namespace LilypadChat
 
 			Ban ban = new Ban();
 			ban.address = AddressTxt.Text;
+			ban.reason = ReasonTxt.Text;
 			service.bans.Add(ban);
 
 			BansList.ItemsSource = service.bans;
